@@ -1,0 +1,9 @@
+namespace AssemblyCSharp {
+    public interface GameStateListener {
+        #region Public Methods
+
+        void OnGameStateChange();
+
+        #endregion
+    }
+}
