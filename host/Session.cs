@@ -16,6 +16,7 @@ public class Session {
 		Scenes.BuildAssets();
 		Engine.LoadLevel("SceneSplash");
 		Engine.Frame();
+		Engine.Frame();
 	}
 
 	static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
@@ -80,6 +81,8 @@ public class Session {
 		} catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException) {
 			Console.WriteLine("bad command: " + line);
 		}
+		// An input ends with one more frame, so that `show` sees what it led to.
+		if ("tap click drag key".Contains(a[0]) && !Engine.QuitRequested) Engine.Frame();
 		return !Engine.QuitRequested;
 	}
 

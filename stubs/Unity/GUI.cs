@@ -104,7 +104,9 @@ namespace UnityEngine {
 
 		static Rect Record(string kind, string text, Rect r) {
 			Rect screen = new Rect(r.x + offset.x, r.y + offset.y, r.width, r.height);
-			drawing.Add(new GuiItem { Kind = kind, Text = text ?? "", Rect = screen });
+			// What falls wholly outside its group, scroll view or window is not on screen.
+			if (screen.xMax > clip.x && screen.x < clip.xMax && screen.yMax > clip.y && screen.y < clip.yMax)
+				drawing.Add(new GuiItem { Kind = kind, Text = text ?? "", Rect = screen });
 			return screen;
 		}
 		static string NameOf(Texture t) { return t == null ? "" : t.name; }

@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>The game started by the host in a temporary data folder, its statics fresh, its output captured.</summary>
+public sealed class Game : IDisposable {
+	public readonly string Data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+	public Session Session;
+	readonly TextWriter console = Console.Out;
+
+	/// <summary>The game's static fields as they are before any of its code has run.</summary>
+	static readonly (FieldInfo, object)[] statics = typeof(GameController).Assembly.GetTypes()
+		.Where(t => !t.IsGenericTypeDefinition)
+		.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+		.Where(f => !f.IsLiteral && !f.IsInitOnly)
+		.Select(f => (f, f.GetValue(null))).ToArray();
+
+	public Game(string prefsJson = null, string facebookJson = null) {
+		Directory.CreateDirectory(Data);
+		if (prefsJson != null) File.WriteAllText(Path.Combine(Data, "prefs.json"), prefsJson);
+		if (facebookJson != null) File.WriteAllText(Path.Combine(Data, "facebook.json"), facebookJson);
+		Start();
+	}
+
+	/// <summary>Starts the game again on the same data folder, as a new run of the program.</summary>
+	public string Start() {
+		foreach (var (field, value) in statics) field.SetValue(null, value);
+		return Capture(() => Session = new Session(Data, 1280, 720));
+	}
+
+	string Capture(Action action) {
+		StringWriter output = new StringWriter();
+		Console.SetOut(output);
+		try { action(); } finally { Console.SetOut(console); }
+		return output.ToString();
+	}
+
+	/// <summary>Runs typed commands; returns what they printed.</summary>
+	public string Run(params string[] commands) {
+		return Capture(() => { foreach (string c in commands) Session.Execute(c); });
+	}
+
+	public string Show() { return Run("show"); }
+	public string Scene { get { return Engine.SceneName; } }
+
+	public static string[] ToCountries = { "wait 2.5", "click TexturePlayButton" };
+	public static string[] ToUpgrade = ToCountries.Concat(new[] { "click TextureNext" }).ToArray();
+	public static string[] ToThemes = ToUpgrade.Concat(new[] { "click TextureNext" }).ToArray();
+
+	public void Dispose() {
+		Console.SetOut(console);
+		Directory.Delete(Data, true);
+	}
+}
