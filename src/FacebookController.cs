@@ -246,8 +246,8 @@ public class FacebookController {
 				return Friends[iter];
 		}
 		
-		// No earlier entry reaches highScore, so the user's own entry is returned.
-		return Friends[myPosition];
+		// No earlier entry reaches highScore, so the user's own entry is returned, or null without one.
+		return myPosition < Friends.Count ? Friends[myPosition] : null;
 	}
 	
 	

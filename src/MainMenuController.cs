@@ -151,6 +151,9 @@ public class MainMenuController : MonoBehaviour {
 
 		if(msgFbGiftWonMsg.flag) {
 			msgFbGiftWonMsg.flag = !msgFbGiftWonMsg.Show();
+			if(!msgFbGiftWonMsg.flag) {
+				SceneNavigator.GoTo(SceneNavigator.SCENE_RANKING);
+			}
 		}
 	}
 
@@ -158,8 +161,9 @@ public class MainMenuController : MonoBehaviour {
 		if(FacebookController.GetInstance().IsLoggedIn()) {
 			if(Prefs.IsFirstFBLogin()) {
 				msgFbGiftWonMsg.flag = true;
+			} else {
+				SceneNavigator.GoTo(SceneNavigator.SCENE_RANKING);
 			}
-			SceneNavigator.GoTo(SceneNavigator.SCENE_RANKING);
 		}
 	}
 

@@ -115,8 +115,9 @@ public class MenuTests {
 		Assert.Contains("GetMoreCoins 1 Type=Admob-Show-Ad", game.Run("ad click", "click Show"));
 		Assert.Contains("box \"Congratulations! You have just won 10 coins.\"", game.Show());
 		game.Run("click Ok", "ad close", "click Get", "click Show");
+		Assert.Contains("box \"Congratulations! You have just won 5 coins.\"", game.Show());
 		Assert.Contains("Coins=175", game.Run("prefs"));
-		game.Run("click TextureNext");
+		game.Run("click Ok", "click TextureNext");
 		Assert.Equal("SceneThemes", game.Scene);
 		game.Run("click TexturePrevious", "click TexturePrevious");
 		Assert.Equal("SceneCountries", game.Scene);
