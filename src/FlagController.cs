@@ -13,6 +13,7 @@ public class FlagController : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		world = GameObject.Find("World");
+		cloth = gameObject;
 		originalVerts = cloth.GetComponent<InteractiveCloth>().mesh.vertices;
 	}
 	

@@ -42,6 +42,7 @@ namespace UnityEngine {
 			Screen.height = height;
 			Input.Reset();
 			GUI.Reset();
+			Physics.Reset();
 			PlayerPrefs.Load();
 		}
 
@@ -50,6 +51,7 @@ namespace UnityEngine {
 		static void SwitchLevel(string name) {
 			foreach (GameObject g in objects.ToList()) Kill(g, true);
 			objects.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear();
+			Physics.Reset();
 			SceneName = name;
 			Time.timeSinceLevelLoadStart = Time.time;
 			Loading = true;

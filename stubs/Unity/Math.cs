@@ -72,14 +72,15 @@ namespace UnityEngine {
 		public Vector3 eulerAngles {
 			get {
 				float m02 = 2 * (x * z + w * y), m10 = 2 * (x * y + w * z), m11 = 1 - 2 * (x * x + z * z);
-				float m12 = 2 * (y * z - w * x), m22 = 1 - 2 * (x * x + y * y), m00 = 1 - 2 * (y * y + z * z), m20 = 2 * (x * z - w * y);
+				float m12 = 2 * (y * z - w * x), m22 = 1 - 2 * (x * x + y * y), m00 = 1 - 2 * (y * y + z * z);
 				double ex = Math.Asin(Mathf.Clamp(-m12, -1, 1)), ey, ez;
 				if (Math.Abs(m12) < 0.9999f) {
 					ey = Math.Atan2(m02, m22);
 					ez = Math.Atan2(m10, m11);
 				} else {
-					ey = Math.Atan2(-m20, m00);
-					ez = 0;
+					// Gimbal lock: the turn about the vertical is read into z.
+					ey = 0;
+					ez = Math.Atan2(-2 * (x * y - w * z), m00);
 				}
 				return new Vector3(Wrap(ex), Wrap(ey), Wrap(ez));
 			}
