@@ -274,7 +274,7 @@ public static class Scenes {
 		game.scorePerLocalSave = 2;
 		game.scorePerAdversKill = 10;
 		game.scorePerAdversSave = 0;
-		game.axesSensitivity = new Vector2(1, 5); // speed-up rate and climb strength of the controls
+		game.axesSensitivity = new Vector2(1, 2); // speed-up rate and climb strength of the controls
 		Fill(game);
 		HUDController hud = gameObject.AddComponent<HUDController>();
 		Fill(hud);

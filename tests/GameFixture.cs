@@ -51,6 +51,36 @@ public sealed class Game : IDisposable {
 	public static string[] ToCountries = { "wait 2.5", "click TexturePlayButton" };
 	public static string[] ToUpgrade = ToCountries.Concat(new[] { "click TextureNext" }).ToArray();
 	public static string[] ToThemes = ToUpgrade.Concat(new[] { "click TextureNext" }).ToArray();
+	public static string[] ToScene01 = ToThemes.Concat(new[] { "click TextureNext" }).ToArray();
+	public static string[] Playing = ToScene01.Concat(new[] { "key Space" }).ToArray();
+
+	public static GameController Controller { get { return GameController.GetInstance(); } }
+	public static GameObject Player { get { return GameObject.FindWithTag("Player"); } }
+	public static Vector3 Viewport(GameObject g) { return Controller.MainCamera.WorldToViewportPoint(g.transform.position); }
+	public static float WorldTurn { get { return Controller.World.transform.localRotation.eulerAngles.y; } }
+	/// <summary>Waits with no bazooka men about (they would end a game that a test is watching for something else).</summary>
+	public string Calm(float seconds) {
+		string output = "";
+		for (float t = 0; t < seconds; t += 0.25f) {
+			foreach (GameObject g in Engine.Live().Where(g => g.name == GameController.HUMAN_ADVERS)) UnityEngine.Object.Destroy(g);
+			output += Run("wait 0.25");
+		}
+		return output;
+	}
+
+	/// <summary>Degrees the world has turned in the given seconds.</summary>
+	public float Turn(float seconds) {
+		float before = WorldTurn;
+		Calm(seconds);
+		return (WorldTurn - before + 360) % 360;
+	}
+
+	/// <summary>Runs frames until the game is over, then until its summary (drawn for the screenshot) is on screen.</summary>
+	public string UntilSummary(float seconds = 10) {
+		string output = "";
+		for (int i = 0; i < seconds * 10 && !Show().Contains("Killed "); i++) output += Run("wait 0.1");
+		return output;
+	}
 
 	public void Dispose() {
 		Console.SetOut(console);
