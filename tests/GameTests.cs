@@ -179,4 +179,64 @@ public class GameTests {
 		Assert.Equal("SceneMainMenu", game.Scene);
 		Assert.Contains("label \"Best: 120\"", game.Show());
 	}
+
+	[Fact]
+	public void EscapeStartsPausesResumesAndLeavesTheGame() {
+		using Game game = new Game();
+		game.Run(Game.ToScene01);
+		foreach (int state in new[] { GameController.GAME_STATE_PLAYING, GameController.GAME_STATE_PAUSED, GameController.GAME_STATE_PLAYING }) {
+			game.Run("key Escape");
+			Assert.Equal(state, Game.Controller.GetGameState());
+		}
+		Assert.Equal(1, Time.timeScale);
+		Game.Controller.GameOver(GameController.EVENT_OUT_OF_FUEL);
+		game.Run("key Escape");
+		Assert.Equal("SceneMainMenu", game.Scene);
+	}
+
+	[Fact]
+	public void FuelPercentageIsZeroOnceTheTankIsEmpty() {
+		using Game game = new Game();
+		game.Run(Game.Playing);
+		PlayerController player = PlayerController.GetInstance();
+		var fuelTime = typeof(PlayerController).GetField("fuelTime", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+		fuelTime.SetValue(player, 10f);
+		Assert.Equal(0.25f, player.GetFuelPercentage());
+		fuelTime.SetValue(player, 0f);
+		Assert.Equal(0, player.GetFuelPercentage());
+		fuelTime.SetValue(player, -3f);
+		Assert.Equal(0, player.GetFuelPercentage());
+		player.Fuel();
+		Assert.Equal(1, player.GetFuelPercentage());
+	}
+
+	[Fact]
+	public void EventsCountOnlyWhilePlayingAndFillTheLevelBar() {
+		using Game game = new Game();
+		game.Run(Game.ToScene01);
+		Game.Controller.EventOccured(GameController.EVENT_COIN_COLLECT);
+		Game.Controller.EventOccured(GameController.EVENT_LOCAL_KILLED);
+		Assert.Equal(0, Game.Controller.Coins());
+		Assert.Equal(0, Game.Controller.Score());
+		game.Run("key Space");
+		Game.Controller.EventOccured(GameController.EVENT_COIN_COLLECT);
+		Game.Controller.EventOccured(GameController.EVENT_LOCAL_KILLED);
+		Assert.Equal(1, Game.Controller.Coins());
+		Assert.Contains("Coins=1", game.Run("prefs"));
+		Assert.Equal(5, Game.Controller.Score());
+		Assert.Equal(5f / 30, Game.Controller.CurrentLevelPercentage(), 4);
+		Game.Controller.EventOccured(GameController.EVENT_FOREIGNER_KILLED);
+		Assert.Equal(5, Game.Controller.Score());
+	}
+
+	[Fact]
+	public void GameOverNamesItsReason() {
+		using Game game = new Game();
+		game.Run(Game.Playing);
+		foreach (var (reason, text) in new[] { (10, "Crashed!"), (11, "Rope cut!"), (12, "Out of fuel!"), (13, "Blown Up!"), (0, "Game Over!") }) {
+			Game.Controller.GameOver(reason);
+			game.Run("wait 0.05");
+			Assert.Contains("label \"" + text + "\"", game.Show());
+		}
+	}
 }
