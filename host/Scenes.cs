@@ -229,7 +229,7 @@ public static class Scenes {
 		rope.transform.localPosition = new Vector3(0, -0.5f, 0);
 		rope.gameController = gameObject;
 		rope.MinRopeSize = 4;      // segments left when the rope is folded
-		rope.MinCutLength = 0.35f; // a segment stretched this far (0.2 at rest) cuts the rope
+		rope.MinCutLength = 0.3f;  // a segment stretched this far (0.2 at rest) cuts the rope
 		rope.gameObject.AddComponent<LineRenderer>();
 		rope.gameObject.AddComponent<AudioSource>();
 		player.Rope = rope.gameObject;

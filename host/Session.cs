@@ -88,14 +88,19 @@ public class Session {
 
 	static void Show() {
 		Console.WriteLine("scene " + Engine.SceneName);
+		GameObject cam = GameObject.FindWithTag("MainCamera");
 		foreach (GuiItem item in GUI.LastFrame) Console.WriteLine(item);
 		foreach (GameObject g in Engine.Live()) {
 			GUIText text = g.GetComponent<GUIText>();
 			if (text != null) Console.WriteLine("guitext " + g.name + " \"" + text.text + "\"");
+			LineRenderer line = g.GetComponent<LineRenderer>();
+			if (line != null && line.positions.Length > 0 && cam != null) {
+				Vector3 end = cam.camera.WorldToViewportPoint(line.positions[line.positions.Length - 1]);
+				Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "line {0} {1} points, end at ({2:F2}, {3:F2})", g.name, line.positions.Length, end.x, end.y));
+			}
 			GUITexture tex = g.GetComponent<GUITexture>();
 			if (tex != null) Console.WriteLine("guitexture " + g.name + " " + (tex.texture != null ? tex.texture.name : "") + " " + tex.color + " " + tex.pixelInset);
 		}
-		GameObject cam = GameObject.FindWithTag("MainCamera");
 		if (cam == null) return;
 		foreach (GameObject g in Engine.Live()) {
 			if (g == cam || (g.tag == "Untagged" && g.GetComponent<MonoBehaviour>() == null)) continue;

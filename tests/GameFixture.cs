@@ -33,7 +33,7 @@ public sealed class Game : IDisposable {
 		return Capture(() => Session = new Session(Data, 1280, 720));
 	}
 
-	string Capture(Action action) {
+	public string Capture(Action action) {
 		StringWriter output = new StringWriter();
 		Console.SetOut(output);
 		try { action(); } finally { Console.SetOut(console); }
@@ -66,6 +66,15 @@ public sealed class Game : IDisposable {
 			output += Run("wait 0.25");
 		}
 		return output;
+	}
+
+	/// <summary>A human of the given kind on the ground at theta degrees round the world, as GameController places them.</summary>
+	public static GameObject Spawn(string kind, float theta) {
+		GameObject human = (GameObject)UnityEngine.Object.Instantiate(Scenes.Prefabs.HumanPrefab);
+		human.name = kind;
+		ObjectPositioner.GetInstance().PositionInWorld(human, 0.55f, theta, -0.9f);
+		human.SetActive(true);
+		return human;
 	}
 
 	/// <summary>Degrees the world has turned in the given seconds.</summary>

@@ -140,7 +140,10 @@ namespace UnityEngine {
 		internal static Component Create(Type type) {
 			if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null)
 				return (Component)Activator.CreateInstance(type, true);
-			return (Component)RuntimeHelpers.GetUninitializedObject(type);
+			// A script without a parameterless constructor is made as Unity makes it, fields unset.
+			Component c = (Component)RuntimeHelpers.GetUninitializedObject(type);
+			if (c is Behaviour b) b.enabled = true;
+			return c;
 		}
 
 		internal static void Awake(Component c) {
