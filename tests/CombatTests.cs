@@ -146,4 +146,47 @@ public class CombatTests {
 		Mesh newest = Engine.Live().Last(g => g.tag == "Mountain").GetComponent<MeshFilter>().mesh;
 		Assert.True(newest.vertices.Max(v => v.z) > 0.36f);
 	}
+
+	static GameObject TargetOf(GameObject missile) {
+		return (GameObject)typeof(MissileController).GetField("target", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+			.GetValue(missile.GetComponent<MissileController>());
+	}
+
+	[Fact]
+	public void MissileAimsAtTheNearestHumanAheadOnScreenThatIsNotHanging() {
+		using Game game = new Game("{\"Missile\":3}");
+		game.Run(Game.Playing);
+		Game.Spawn(GameController.HUMAN_LOCAL, 115);
+		Game.Spawn(GameController.HUMAN_LOCAL, 30);
+		GameObject far = Game.Spawn(GameController.HUMAN_LOCAL, 70), near = Game.Spawn(GameController.HUMAN_LOCAL, 85);
+		game.Run("wait 0.1", Fire);
+		Assert.Same(near, TargetOf(GameObject.Find("MissileR(Clone)")));
+		Object.Destroy(GameObject.Find("MissileR(Clone)"));
+		game.Run("drag " + Rope + " " + Rope + " 0.5");
+		near.transform.position = GameObject.Find("Capsule_Last").transform.position;
+		game.Run("wait 0.1", Fire);
+		Assert.True(near.GetComponent<HumanController>().IsHanging());
+		Assert.Same(far, TargetOf(GameObject.Find("MissileL(Clone)")));
+		Object.Destroy(GameObject.Find("MissileL(Clone)"));
+		Object.Destroy(far);
+		game.Run("wait 0.1", Fire);
+		Assert.Null(TargetOf(GameObject.Find("MissileR(Clone)")));
+	}
+
+	[Fact]
+	public void BlastKillsOnlyTheNearestHuman() {
+		using Game game = new Game();
+		game.Run(Game.Playing);
+		GameObject foreigner = Game.Spawn(GameController.HUMAN_FOREIGNER, 85), local = Game.Spawn(GameController.HUMAN_LOCAL, 85);
+		game.Run("wait 0.5", Fire);
+		GameObject missile = GameObject.Find("MissileR(Clone)");
+		missile.transform.position = local.transform.position + new Vector3(0, 1, 0);
+		foreigner.transform.position = local.transform.position + new Vector3(2, 0, 0);
+		string output = game.Capture(() => missile.GetComponent<MissileController>().StartCoroutine(missile.GetComponent<MissileController>().explode()));
+		Assert.Contains("Local-Killed", output);
+		Assert.DoesNotContain("Foreigner-Killed", output);
+		game.Run("wait 4");
+		Assert.False(local);
+		Assert.True(foreigner);
+	}
 }
