@@ -180,7 +180,7 @@ public static class Scenes {
 	static void Scene01() {
 		Camera main = Make<Camera>("Main Camera");
 		main.tag = "MainCamera";
-		main.orthographicSize = 5;
+		main.orthographicSize = 5; // the screen is 10 units high
 		Camera mini = Make<Camera>("Mini Camera");
 		mini.transform.position = new Vector3(0, 30, 20);
 		mini.transform.rotation = Quaternion.Euler(90, 0, 0);
@@ -195,11 +195,11 @@ public static class Scenes {
 		PlayerController player = Make<PlayerController>("Player");
 		player.tag = "Player";
 		player.gameController = gameObject;
-		player.topSpeed = new Vector3(35, 350, 0);
+		player.topSpeed = new Vector3(35, 350, 0); // fastest world turn, degrees a second
 		Rigidbody body = player.gameObject.AddComponent<Rigidbody>();
-		body.mass = 10;
+		body.mass = 10; // scales the climb force and the stall's spin
 		body.useGravity = false;
-		player.gameObject.AddComponent<CapsuleCollider>().radius = 0.8f;
+		player.gameObject.AddComponent<CapsuleCollider>().radius = 0.8f; // wider than its missiles' mounts
 		player.gameObject.AddComponent<AudioSource>();
 		Part<Renderer>(player.gameObject, "Chopper");
 		Part<Renderer>(player.gameObject, "ChopperBack");
@@ -268,6 +268,7 @@ public static class Scenes {
 		game.saveLevelStepWeight = 1.5f;
 		game.heightWeight = 4;   // mountains grow by a quarter of their noise each level
 		game.levelStep = 1;
+		// Points per event: a rescued foreigner and a killed bazooka man are worth most.
 		game.scorePerForeignerKill = 0;
 		game.scorePerForeignerSave = 10;
 		game.scorePerLocalKill = 5;

@@ -105,7 +105,8 @@ public class Session {
 		foreach (GameObject g in Engine.Live()) {
 			if (g == cam || (g.tag == "Untagged" && g.GetComponent<MonoBehaviour>() == null)) continue;
 			Vector3 v = cam.camera.WorldToViewportPoint(g.transform.position);
-			if (v.x >= 0 && v.x <= 1 && v.y >= 0 && v.y <= 1)
+			// Within a margin of the edges: an object whose centre is just off screen still shows.
+			if (v.x >= -0.05f && v.x <= 1.05f && v.y >= -0.05f && v.y <= 1.05f)
 				Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "object {0} tag={1} at ({2:F2}, {3:F2})", g.name, g.tag, v.x, v.y));
 		}
 	}

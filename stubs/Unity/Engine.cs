@@ -298,7 +298,6 @@ namespace UnityEngine {
 
 	public static class Application {
 		public static string persistentDataPath { get; internal set; }
-		public static string loadedLevelName { get { return Engine.SceneName; } }
 		public static void LoadLevel(string name) { Engine.LoadLevel(name); }
 		public static void Quit() { Console.WriteLine("Application.Quit"); Engine.QuitRequested = true; }
 		public static void OpenURL(string url) { Console.WriteLine("OpenURL: " + url); }
@@ -306,7 +305,6 @@ namespace UnityEngine {
 
 	public static class Debug {
 		public static void Log(object message) { Console.WriteLine("Debug.Log: " + message); }
-		public static void LogWarning(object message) { Console.WriteLine("Debug.LogWarning: " + message); }
 		public static void LogError(object message) { Console.WriteLine("Debug.LogError: " + message); }
 	}
 
@@ -316,7 +314,7 @@ namespace UnityEngine {
 	}
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-	public enum KeyCode { None, Escape, Space, Return, UpArrow, DownArrow, LeftArrow, RightArrow }
+	public enum KeyCode { None, Escape, Space }
 
 	public struct Touch {
 		public int fingerId;

@@ -42,7 +42,6 @@ namespace UnityEngine {
 		public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
 		public static Vector3 Cross(Vector3 a, Vector3 b) { return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x); }
 		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
-		public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
 		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
 		public static float Angle(Vector3 a, Vector3 b) {
 			float d = a.magnitude * b.magnitude;
@@ -153,7 +152,6 @@ namespace UnityEngine {
 		public static float Clamp01(float v) { return Clamp(v, 0, 1); }
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
-		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
 	}
 
 	public struct Rect {
@@ -186,7 +184,6 @@ namespace UnityEngine {
 		static System.Random rng = new System.Random();
 		static int seedValue;
 		public static int seed { get { return seedValue; } set { seedValue = value; rng = new System.Random(value); } }
-		public static float value { get { return (float)rng.NextDouble(); } }
 		// Both ends may come out, as in Unity.
 		public static float Range(float min, float max) { return min + (max - min) * (float)rng.NextDouble(); }
 		// The maximum is left out.

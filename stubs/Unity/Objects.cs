@@ -55,7 +55,6 @@ namespace UnityEngine {
 
 		public Transform transform { get { return (Transform)components[0]; } }
 		public string tag { get { return tagValue; } set { tagValue = value; } }
-		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return activeSelfValue; } }
 		public bool activeInHierarchy {
 			get { return !destroyed && !isAsset && activeSelfValue && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
@@ -68,7 +67,6 @@ namespace UnityEngine {
 		}
 
 		public T GetComponent<T>() where T : class { foreach (Component c in components) if (c is T t) return t; return null; }
-		public Component GetComponent(Type type) { return components.FirstOrDefault(c => type.IsInstanceOfType(c)); }
 		public T[] GetComponents<T>() where T : class { return components.OfType<T>().ToArray(); }
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type) {
@@ -163,8 +161,6 @@ namespace UnityEngine {
 			}
 		}
 		internal void SetParentRaw(Transform p) { parentValue = p; p.children.Add(this); }
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int i) { return children[i]; }
 
 		public Vector3 TransformPoint(Vector3 p) {
 			Vector3 q = localPosition + localRotation * Vector3.Scale(localScale, p);
