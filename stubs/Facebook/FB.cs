@@ -42,11 +42,7 @@ namespace Facebook {
 
 		public static bool IsLoggedIn { get { return userId != null; } }
 		public static string UserId { get { return userId ?? ""; } }
-		public static string AppId {
-			get {
-				try { return Load().appId; } catch (Exception e) when (e is IOException || e is JsonException) { return ""; }
-			}
-		}
+		public static string AppId { get { return Load().appId; } }
 
 		/// <summary>Host hook: a new session starts signed out with no invite answer set.</summary>
 		public static void Reset() {
@@ -55,37 +51,21 @@ namespace Facebook {
 		}
 
 		public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null, string authResponse = null) {
-			try {
-				Load();
-			} catch (Exception e) when (e is IOException || e is JsonException) {
-				Console.WriteLine("Facebook: store unreadable: " + e.Message);
-			}
+			Load();
 			if (onInitComplete != null)
 				onInitComplete();
 		}
 
 		public static void Login(string scope, FacebookDelegate callback) {
-			FBResult result;
-			try {
-				StoreUser user = Load().user;
-				userId = user.id;
-				Console.WriteLine("Facebook: logged in as " + user.name + " (" + user.id + ")");
-				result = new FBResult(JsonSerializer.Serialize(new { is_logged_in = true, user_id = user.id }), null);
-			} catch (Exception e) when (e is IOException || e is JsonException) {
-				Console.WriteLine("Facebook: login failed: " + e.Message);
-				result = new FBResult(null, "Login failed: " + e.Message);
-			}
+			StoreUser user = Load().user;
+			userId = user.id;
+			Console.WriteLine("Facebook: logged in as " + user.name + " (" + user.id + ")");
 			if (callback != null)
-				callback(result);
+				callback(new FBResult(JsonSerializer.Serialize(new { is_logged_in = true, user_id = user.id }), null));
 		}
 
 		public static void API(string query, HttpMethod method, FacebookDelegate callback, Dictionary<string, string> formData = null) {
-			FBResult result;
-			try {
-				result = Answer(query, method, formData);
-			} catch (Exception e) when (e is IOException || e is JsonException) {
-				result = new FBResult(null, "Store unreadable: " + e.Message);
-			}
+			FBResult result = Answer(query, method, formData);
 			if (callback != null)
 				callback(result);
 		}
@@ -179,13 +159,7 @@ namespace Facebook {
 				Save(fresh);
 				return fresh;
 			}
-			JsonSerializerOptions options = new JsonSerializerOptions { PropertyNameCaseInsensitive = true, AllowTrailingCommas = true, ReadCommentHandling = JsonCommentHandling.Skip };
-			Store store = JsonSerializer.Deserialize<Store>(File.ReadAllText(StorePath), options);
-			if (store == null || store.appId == null || store.user == null || store.user.id == null)
-				throw new JsonException(StorePath + " lacks appId or user.id");
-			if (store.scores == null)
-				store.scores = new List<StoreScore>();
-			return store;
+			return JsonSerializer.Deserialize<Store>(File.ReadAllText(StorePath));
 		}
 
 		private static void Save(Store store) {
