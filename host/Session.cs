@@ -82,7 +82,7 @@ public class Session {
 			Console.WriteLine("bad command: " + line);
 		}
 		// An input ends with one more frame, so that `show` sees what it led to.
-		if ("tap click drag key".Contains(a[0]) && !Engine.QuitRequested) Engine.Frame();
+		if (new[] { "tap", "click", "drag", "key" }.Contains(a[0]) && !Engine.QuitRequested) Engine.Frame();
 		return !Engine.QuitRequested;
 	}
 

@@ -32,7 +32,7 @@ namespace UnityEngine {
 		public static void Reset(string dataPath, int width, int height) {
 			foreach (GameObject g in objects.ToList()) Kill(g, false);
 			objects.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear(); awakened.Clear();
-			Time.time = Time.timeSinceLevelLoadStart = Time.unscaledTime = fixedTime = 0;
+			Time.time = Time.timeSinceLevelLoadStart = fixedTime = 0;
 			Time.timeScale = 1;
 			Time.deltaTime = 0;
 			pendingLevel = null;
@@ -63,7 +63,6 @@ namespace UnityEngine {
 		public static void Frame() {
 			frameCount++;
 			float dt = FrameTime * Time.timeScale;
-			Time.unscaledTime += FrameTime;
 			Time.time += dt;
 			RunStarts();
 			fixedTime += dt;
@@ -282,7 +281,6 @@ namespace UnityEngine {
 	public static class Time {
 		public static float time { get; internal set; }
 		public static float deltaTime { get; internal set; }
-		public static float unscaledTime { get; internal set; }
 		public static float fixedDeltaTime { get { return 0.02f; } }
 		public static float timeScale { get; set; } = 1;
 		internal static float timeSinceLevelLoadStart;
