@@ -51,7 +51,6 @@ public class MessageBox {
 
 		if(GUI.Button(new Rect((boxWidth - btnWidth)/2, (boxHeight + boxHeight)/2 - btnHeight - 5, btnWidth, btnHeight), "Ok")) {
 			isDismissed = true;
-			isDismissed2 = true;
 		}
 
 		GUI.skin.box.fontSize = fontSizeBox;

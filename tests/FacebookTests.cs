@@ -45,6 +45,19 @@ public class FacebookTests {
 	}
 
 	[Fact]
+	public void LeaderboardScrollsToItsLastRowAndBack() {
+		string scores = string.Join(",", Enumerable.Range(1, 15).Select(i => "{\"id\":\"" + (1000 + i) + "\",\"name\":\"F" + i + "\",\"score\":" + (1000 - i) + "}"));
+		using Game game = new Game("{\"FB1stLogin\":1}", "{\"appId\":\"500\",\"user\":{\"id\":\"1000\",\"name\":\"Me\"},\"scores\":[" + scores + "]}");
+		game.Run("wait 2.5", "click TextureLeaderboard");
+		for (int i = 0; i < 8; i++) game.Run("drag 640 500 640 200 0.1");
+		game.Show();
+		GuiItem last = GUI.LastFrame.Single(i => i.Text == "Picture_1015");
+		Assert.InRange(last.Rect.yMax, 144, 566);
+		for (int i = 0; i < 8; i++) game.Run("drag 640 200 640 500 0.1");
+		Assert.Contains("texture \"Picture_1001\" (5, 149", game.Show());
+	}
+
+	[Fact]
 	public void InvitesRewardEachNewFriendOnce() {
 		using Game game = new Game("{\"FB1stLogin\":1}", Store);
 		game.Run("wait 2.5", "click TextureLeaderboard", "invite 1001 1002");
@@ -71,15 +84,15 @@ public class FacebookTests {
 		game.Run("click Get", "video complete coins_20", "click Get");
 		Assert.Contains("GetMoreCoins 1 Type=Applifier-Watch-Video", game.Run("click Watch"));
 		Assert.Contains("box \"Congratulations! You have just won 20 coins.\"", game.Show());
-		game.Run("click Ok", "video complete coins_1", "click Get", "click Watch");
+		game.Run("click Ok", "video complete coins_1", "click Get", "click Watch", "wait 0.1");
 		Assert.Contains("box \"Congratulations! You have just won 1 coin.\"", game.Show());
-		game.Run("click Ok", "video skip coins_20", "click Get", "click Watch");
+		game.Run("click Ok", "video skip coins_20", "click Get", "click Watch", "wait 0.1");
 		Assert.Contains("box \"Something went wrong", game.Show());
-		game.Run("click Ok", "video fail", "click Get", "click Watch");
+		game.Run("click Ok", "video fail", "click Get", "click Watch", "wait 0.1");
 		Assert.Contains("box \"There is no video to watch currently.", game.Show());
 		Assert.Contains("Coins=27", game.Run("click Ok", "prefs"));
 		Assert.Contains("GetMoreCoins 1 Type=Facebook-Login", game.Run("click Get", "click Login"));
-		Assert.Contains("box \"Congratulations! You have just won 300 coins.\"", game.Show());
+		Assert.Contains("box \"Congratulations! You have just won 300 coins.\"", game.Run("wait 0.1", "show"));
 		Assert.Contains("Coins=327", game.Run("click Ok", "prefs"));
 		game.Run("click Get");
 		Assert.DoesNotContain("Login to Facebook", game.Show());

@@ -26,6 +26,19 @@ public class GameTests {
 	}
 
 	[Fact]
+	public void MountainsLeaveAfterHalfATurnAndHumansKeepStandingOnTheGround() {
+		using Game game = new Game();
+		game.Run(Game.ToScene01);
+		GameObject[] first = GameObject.FindGameObjectsWithTag("Mountain");
+		game.Run("wait 45");
+		Assert.All(first, m => Assert.True(m == null));
+		Assert.InRange(GameObject.FindGameObjectsWithTag("Mountain").Length, 1, first.Length + 1);
+		GameObject[] humans = Engine.Live().Where(g => g.tag == "Human" && Game.Viewport(g).x > 0.3f && Game.Viewport(g).x < 1).ToArray();
+		Assert.NotEmpty(humans);
+		Assert.All(humans, h => Assert.InRange(Game.Viewport(h).y, -0.02f, 0.1f));
+	}
+
+	[Fact]
 	public void JoystickClimbsDescendsAndSetsTheSpeed() {
 		using Game game = new Game();
 		game.Run(Game.Playing);

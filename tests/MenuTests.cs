@@ -59,6 +59,8 @@ public class MenuTests {
 		game.Run(Game.ToCountries);
 		string[] countries = Countries();
 		string screen = game.Show();
+		Assert.Equal(new[] { "Egypt", "United Kingdom", "United States of America", "Germany", "France", "Italy" }, new[] { 58, 210, 211, 73, 68, 95 }.Select(i => countries[i]));
+		Assert.Contains("label \"Egypt\" (549, 380", screen);
 		foreach (int index in new[] { 58, 210, 211, 73, 68, 162, 95 }) {
 			Assert.Contains("label \"" + countries[index] + "\"", screen);
 			Assert.Contains("texture \"" + countries[index].Replace(' ', '_') + "\"", screen);
@@ -114,10 +116,12 @@ public class MenuTests {
 		Assert.Equal(new[] { "Show Ad", "Login to Facebook", "Invite Facebook friend" }, ListRows());
 		Assert.Contains("GetMoreCoins 1 Type=Admob-Show-Ad", game.Run("ad click", "click Show"));
 		Assert.Contains("box \"Congratulations! You have just won 10 coins.\"", game.Show());
-		game.Run("click Ok", "ad close", "click Get", "click Show");
+		game.Run("click Ok", "ad close", "click Get", "click Show", "wait 0.1");
 		Assert.Contains("box \"Congratulations! You have just won 5 coins.\"", game.Show());
 		Assert.Contains("Coins=175", game.Run("prefs"));
-		game.Run("click Ok", "click TextureNext");
+		game.Run("click Ok", "wait 0.1");
+		Assert.DoesNotContain("window", game.Show());
+		game.Run("click TextureNext");
 		Assert.Equal("SceneThemes", game.Scene);
 		game.Run("click TexturePrevious", "click TexturePrevious");
 		Assert.Equal("SceneCountries", game.Scene);

@@ -77,9 +77,9 @@ namespace UnityEngine {
 					ey = Math.Atan2(m02, m22);
 					ez = Math.Atan2(m10, m11);
 				} else {
-					// Gimbal lock: the turn about the vertical is read into z.
-					ey = 0;
-					ez = Math.Atan2(-2 * (x * y - w * z), m00);
+					// Gimbal lock: the turn about the vertical is read into y, which Unity applies last.
+					ey = Math.Atan2(2 * (w * y - x * z), m00);
+					ez = 0;
 				}
 				return new Vector3(Wrap(ex), Wrap(ey), Wrap(ez));
 			}
@@ -103,13 +103,15 @@ namespace UnityEngine {
 			Vector3 t = 2 * Vector3.Cross(u, v);
 			return v + q.w * t + Vector3.Cross(u, t);
 		}
+		public static Quaternion Normalize(Quaternion q) {
+			float m = (float)Math.Sqrt(q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w);
+			return m < 1e-6f ? identity : new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
+		}
 		public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 		public static Quaternion Lerp(Quaternion a, Quaternion b, float t) {
 			t = Mathf.Clamp01(t);
 			if (a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w < 0) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-			Quaternion r = new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t);
-			float m = (float)Math.Sqrt(r.x * r.x + r.y * r.y + r.z * r.z + r.w * r.w);
-			return m < 1e-6f ? identity : new Quaternion(r.x / m, r.y / m, r.z / m, r.w / m);
+			return Normalize(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
 		}
 		public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
 		public static Quaternion LookRotation(Vector3 forward, Vector3 up) {

@@ -195,11 +195,12 @@ namespace UnityEngine {
 		}
 		public Transform FindChild(string path) { return Find(path); }
 
-		public void Rotate(float x, float y, float z) { localRotation = localRotation * Quaternion.Euler(x, y, z); }
+		// Composed rotations are kept unit length, as Unity's transform keeps them.
+		public void Rotate(float x, float y, float z) { localRotation = Quaternion.Normalize(localRotation * Quaternion.Euler(x, y, z)); }
 		public void RotateAround(Vector3 point, Vector3 axis, float angle) {
 			Quaternion q = Quaternion.AngleAxis(angle, axis);
 			position = point + q * (position - point);
-			rotation = q * rotation;
+			rotation = Quaternion.Normalize(q * rotation);
 		}
 		public void Translate(Vector3 v) { Translate(v, Space.Self); }
 		public void Translate(Vector3 v, Space space) { position += space == Space.World ? v : rotation * v; }
