@@ -268,8 +268,8 @@ public static class Scenes {
 		game.saveLevelStepWeight = 1.5f;
 		game.heightWeight = 4;   // mountains grow by a quarter of their noise each level
 		game.levelStep = 1;
-		// Points per event: a rescued foreigner and a killed bazooka man are worth most.
-		game.scorePerForeignerKill = 0;
+		// Points per event: a rescued foreigner and a killed bazooka man are worth most, a killed foreigner least.
+		game.scorePerForeignerKill = 1;
 		game.scorePerForeignerSave = 10;
 		game.scorePerLocalKill = 5;
 		game.scorePerLocalSave = 2;

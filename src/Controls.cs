@@ -203,10 +203,10 @@ public class Controls
 				}
 				else if (isNavTouch && trackTouch.phase==TouchPhase.Moved)
 				{
-					// The delta is taken from the position stored at Began or at the last
-					// Stationary frame. Y is subtracted because touch y grows upward while GUI y
-					// grows downward.
+					// The delta is taken from the position stored at the last frame. Y is
+					// subtracted because touch y grows upward while GUI y grows downward.
 					Vector2 dPos = trackTouch.position - lastTouchPosition;
+					lastTouchPosition = trackTouch.position;
 					navPosTo.x += dPos.x;
 					if (navPosTo.x < -size)
 						navPosTo.x=-size;

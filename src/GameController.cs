@@ -644,6 +644,7 @@ public class GameController : MonoBehaviour {
 			}
 			break;
 		case EVENT_FOREIGNER_KILLED: {
+				updateScore(scorePerForeignerKill);
 				FacebookController.GetInstance().LogEventEvent("Foreigner-Killed");
 			}
 			break;

@@ -559,8 +559,9 @@ public class HUDController : MonoBehaviour
         while (!System.IO.File.Exists (path)) {
             yield return new WaitForSeconds(0.5f);
         }
-        AndroidJavaClass jc = new AndroidJavaClass ("com.tellemex.airforce306.FileShare");
-        jc.CallStatic ("Share", path);
+        using (AndroidJavaClass jc = new AndroidJavaClass ("com.tellemex.airforce306.FileShare")) {
+            jc.CallStatic ("Share", path);
+        }
     }
 
     /// <summary>

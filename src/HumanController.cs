@@ -95,7 +95,7 @@ public class HumanController : MonoBehaviour {
 		}
 
 		if(!isExploding && !isHanging && !isDieing) {
-			if(transform.position.x - player.transform.position.x <= 0.5f) {
+			if(Mathf.Abs(transform.position.x - player.transform.position.x) <= 0.5f) {
 				transform.position = new Vector3(transform.position.x, transform.position.y, player.transform.position.z);
 			}
 		}

@@ -54,7 +54,7 @@ public class SceneNavigator {
 	}
 	
 	public static void HandleEscape() {
-		if (Input.GetKey(KeyCode.Escape)) {
+		if (Input.GetKeyDown(KeyCode.Escape)) {
 			Previous();
 		}
 	}

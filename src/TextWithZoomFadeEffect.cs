@@ -44,7 +44,7 @@ internal class TextWithZoomFadeEffect : MonoBehaviour {
 
         instance.text = text;
         instance.color = Color.white;
-        instance.isRandomPos = true;
+        instance.isRandomPos = isRandomPos;
         if (isRandomPos) {
             instance.start = new Rect(Random.Range(-0.25f, 0.25f) * Screen.width, Random.Range(0.25f, 0.75f) * Screen.height, Screen.width, 0.1f * Screen.height);
         } else {

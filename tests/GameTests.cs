@@ -60,6 +60,14 @@ public class GameTests {
 		Assert.True(Game.Viewport(Game.Player).y > 0.9f);
 		game.Calm(3);
 		Assert.True(Game.Viewport(Game.Player).y < 0.9f);
+		// A finger moved steadily, 10 points a frame for 5 frames, moves the knob 50 points of the pad's 128.
+		Input.SetTouch(TouchPhase.Began, 178, 542);
+		game.Run("wait 0.02");
+		for (int i = 1; i <= 65; i++) {
+			Input.SetTouch(i <= 5 ? TouchPhase.Moved : TouchPhase.Stationary, 178, 542 - 10 * Mathf.Min(i, 5), 0, i <= 5 ? -10 : 0);
+			game.Run("wait 0.02");
+		}
+		Assert.InRange(Game.Controller.controls.GetAxes().y, 0.09f, 0.1f);
 	}
 
 	[Fact]
@@ -239,7 +247,7 @@ public class GameTests {
 		Assert.Equal(5, Game.Controller.Score());
 		Assert.Equal(5f / 30, Game.Controller.CurrentLevelPercentage(), 4);
 		Game.Controller.EventOccured(GameController.EVENT_FOREIGNER_KILLED);
-		Assert.Equal(5, Game.Controller.Score());
+		Assert.Equal(6, Game.Controller.Score());
 	}
 
 	[Fact]

@@ -165,5 +165,10 @@ public class MenuTests {
 			game.Run("key Escape");
 			Assert.Equal(scene, game.Scene);
 		}
+		game.Run(Game.ToThemes);
+		Input.SetKey(KeyCode.Escape, true);
+		game.Run("wait 0.5");
+		Input.SetKey(KeyCode.Escape, false);
+		Assert.Equal("SceneUpgrade", game.Scene);
 	}
 }
