@@ -1,7 +1,7 @@
 /*
  * Spins a coin about its Y axis at 180 degrees per second and pulls it toward the player when it
- * is within 1.25 units. On contact it reports event 9 to GameController and removes itself. It
- * also removes itself once it has swung 160 degrees or more from World's right axis.
+ * is within 1.25 units. On contact it reports EVENT_COIN_COLLECT to GameController and removes
+ * itself. It also removes itself once it has swung 160 degrees or more from World's right axis.
  */
 using UnityEngine;
 
@@ -30,7 +30,7 @@ public class CoinController : MonoBehaviour {
 	void OnTriggerEnter(Collider other) {
 		if(other.gameObject.tag.Equals("Player"))
 		{
-			GameController.GetInstance().EventOccured(9);
+			GameController.GetInstance().EventOccured(GameController.EVENT_COIN_COLLECT);
 			Destroy(gameObject);
 		}
 	}	

@@ -20,7 +20,7 @@ public class GerrycanController : MonoBehaviour {
             transform.localRotation.eulerAngles.x,
             transform.localRotation.eulerAngles.y + 50*Time.deltaTime,
             transform.localRotation.eulerAngles.z);
-        if (GameController.GetInstance().GetGameState() == 2) {
+        if (GameController.GetInstance().GetGameState() == GameController.GAME_STATE_PLAYING) {
             if ((transform.position - player.transform.position).magnitude <= 1.25f) {
                 transform.position = Vector3.Lerp(transform.position, player.transform.position, Time.deltaTime * 5);
             }
@@ -29,7 +29,7 @@ public class GerrycanController : MonoBehaviour {
 
     void OnTriggerEnter (Collider other) {
         if (other.gameObject.tag.Equals ("Player")) {
-            GameController.GetInstance ().EventOccured (7);
+            GameController.GetInstance ().EventOccured (GameController.EVENT_FUEL_PICK);
             Destroy (gameObject);
         }
     }

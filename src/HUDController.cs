@@ -144,7 +144,7 @@ public class HUDController : MonoBehaviour
     {
         switch (gameState) 
         {
-        case 1:     
+        case GameController.GAME_STATE_STARTED:     
             float sizeTap = Screen.height;
             float halfSizeTap = sizeTap * 0.5f;
             float halfWidth = Screen.width / 2f;
@@ -153,13 +153,13 @@ public class HUDController : MonoBehaviour
                 new Rect (halfWidth - halfSizeTap, halfHeight - halfSizeTap, sizeTap, sizeTap), 
                 Prefs.IsControlOnHUD () ? TextureTapControlHUD : TextureTapControlAcc);
             break;
-        case 2:
+        case GameController.GAME_STATE_PLAYING:
             GameController.GetInstance ().controls.DrawHUDControls ();
             if (GameController.GetInstance ().GetNextFriendToBeat () != null) {
                 drawNextFriendToBeat ();
             }
             break;
-        case 3:
+        case GameController.GAME_STATE_PAUSED:
             float menuSize = 0.25f * Screen.height;
             float halfMenuSize = menuSize / 2;
             float pauseHalfWidth = Screen.width / 2f;
@@ -182,7 +182,7 @@ public class HUDController : MonoBehaviour
                 gameController.Menu();
             }
             break;
-        case 4:
+        case GameController.GAME_STATE_GAMEOVER:
             if (isTakeScreenshot) {
                 float sizeGameIcon = 0.1f * Screen.width;
                 float sizeGameLogo = 0.5f * Screen.width;
@@ -201,10 +201,10 @@ public class HUDController : MonoBehaviour
                 GUI.skin.label.fontSize = (int)(0.7f * labelHeight);
                 GUI.skin.label.alignment = TextAnchor.MiddleCenter;
                 int gameOverReason = GameController.GetInstance ().GameOverReason ();
-                string gameOverMsg = gameOverReason == 12 ? "Out of fuel!" :
-                    gameOverReason == 10 ? "Crashed!" :
-                    gameOverReason == 11 ? "Rope cut!" :
-                    gameOverReason == 13 ? "Blown Up!" :
+                string gameOverMsg = gameOverReason == GameController.EVENT_OUT_OF_FUEL ? "Out of fuel!" :
+                    gameOverReason == GameController.EVENT_MOUNTAIN_CRASH ? "Crashed!" :
+                    gameOverReason == GameController.EVENT_ROPE_CUT ? "Rope cut!" :
+                    gameOverReason == GameController.EVENT_BOMBED ? "Blown Up!" :
                     "Game Over!";
                 Rect labelRect = new Rect (0, startHeightLine + sizeGameIcon + 5, Screen.width, labelHeight);
                 int killedCount = GameController.GetInstance ().AccKillings ();

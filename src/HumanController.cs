@@ -73,7 +73,7 @@ public class HumanController : MonoBehaviour {
 		minicamFlag.transform.rotation = minicamFlagRotation;
 
 		if(!isExploding && !isDieing) {
-			if(humanType == HUMAN_ADVERS && GameController.GetInstance().GetGameState() == 2) {
+			if(humanType == HUMAN_ADVERS && GameController.GetInstance().GetGameState() == GameController.GAME_STATE_PLAYING) {
 				Vector3 viewportCoord = MainCamera.WorldToViewportPoint(transform.position);
 				if(viewportCoord.x > 0.4f && viewportCoord.x < firePos) {
 					Fire();
@@ -135,15 +135,15 @@ public class HumanController : MonoBehaviour {
 	}
 
 	void OnCollisionEnter(Collision collision) {
-		if(GameController.GetInstance().GetGameState() == 2 && collision.collider.gameObject.name.Equals("Capsule_Last") &&
+		if(GameController.GetInstance().GetGameState() == GameController.GAME_STATE_PLAYING && collision.collider.gameObject.name.Equals("Capsule_Last") &&
 		   !GameController.GetInstance().IsRopeLoaded() && !isExploding && !isDieing && !isHanging) {
 			if(humanType == HUMAN_FOREIGNER) {
-				GameController.GetInstance().EventOccured(3);
+				GameController.GetInstance().EventOccured(GameController.EVENT_FOREIGNER_SAVED);
 			} else if(humanType == HUMAN_LOCAL) {
-				GameController.GetInstance().EventOccured(1);
+				GameController.GetInstance().EventOccured(GameController.EVENT_LOCAL_SAVED);
 			} else if(humanType == HUMAN_ADVERS) {
 				bazoka.SetActive(false);
-				GameController.GetInstance().EventOccured(5);
+				GameController.GetInstance().EventOccured(GameController.EVENT_ADVERS_SAVED);
 			}
 			rigidbody.mass = 0.001f;
 			capsuleLast = collision.collider.gameObject;
@@ -170,13 +170,13 @@ public class HumanController : MonoBehaviour {
 		animation.Play("Explode");
 		rigidbody.AddExplosionForce(UnityEngine.Random.Range(1f, 5f), transform.position, 1, UnityEngine.Random.Range(1f, 3f), ForceMode.Impulse);
 		isDieing = true;
-		if(GameController.GetInstance().GetGameState() == 2) {
+		if(GameController.GetInstance().GetGameState() == GameController.GAME_STATE_PLAYING) {
 			if(humanType == HUMAN_LOCAL) {
-				GameController.GetInstance().EventOccured(2);
+				GameController.GetInstance().EventOccured(GameController.EVENT_LOCAL_KILLED);
 			} else if(humanType == HUMAN_FOREIGNER) {
-				GameController.GetInstance().EventOccured(4);
+				GameController.GetInstance().EventOccured(GameController.EVENT_FOREIGNER_KILLED);
 			} else if(humanType == HUMAN_ADVERS) {
-				GameController.GetInstance().EventOccured(6);
+				GameController.GetInstance().EventOccured(GameController.EVENT_ADVERS_KILLED);
 			}
 		}
 		Destroy(gameObject, 1f);
@@ -192,11 +192,11 @@ public class HumanController : MonoBehaviour {
 		rigidbody.AddExplosionForce(UnityEngine.Random.Range(5f, 10f), transform.position, 1, UnityEngine.Random.Range(3f, 7f), ForceMode.Impulse);
 		isExploding = true;
 		if(humanType == HUMAN_LOCAL) {
-			GameController.GetInstance().EventOccured(2);
+			GameController.GetInstance().EventOccured(GameController.EVENT_LOCAL_KILLED);
 		} else if(humanType == HUMAN_FOREIGNER) {
-			GameController.GetInstance().EventOccured(4);
+			GameController.GetInstance().EventOccured(GameController.EVENT_FOREIGNER_KILLED);
 		} else if(humanType == HUMAN_ADVERS) {
-			GameController.GetInstance().EventOccured(6);
+			GameController.GetInstance().EventOccured(GameController.EVENT_ADVERS_KILLED);
 		}
 	}
 

@@ -1,6 +1,6 @@
 /*
  * Spins a pickup about its local Y at 50 degrees per second and eases it toward the player once
- * within 1.25 units. It reports event 8 and vanishes on player contact.
+ * within 1.25 units. It reports EVENT_MISSILE_PICK and vanishes on player contact.
  */
 using UnityEngine;
 
@@ -25,7 +25,7 @@ public class MissilePickController : MonoBehaviour {
 	
 	void OnTriggerEnter  (Collider other) {
 		if (other.gameObject.tag.Equals ("Player")) {
-			GameController.GetInstance ().EventOccured (8);
+			GameController.GetInstance ().EventOccured (GameController.EVENT_MISSILE_PICK);
 			Destroy (gameObject);
 		}
 	}

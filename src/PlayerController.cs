@@ -84,10 +84,10 @@ public class PlayerController : MonoBehaviour {
 				audio.volume = Mathf.Lerp(audio.volume, 0f, Time.deltaTime * 1.5f);
 			}
 		} else {
-			if (gc.GetGameState() == 2) {
+			if (gc.GetGameState() == GameController.GAME_STATE_PLAYING) {
 				fuelTime -= fuelTimeMultiplier * Time.deltaTime;
 			}
-			if (gc.GetGameState() == 2 || gc.GetGameState() == 1) {
+			if (gc.GetGameState() == GameController.GAME_STATE_PLAYING || gc.GetGameState() == GameController.GAME_STATE_STARTED) {
 				chopper.transform.localRotation = Quaternion.Euler(
 					chopper.transform.localRotation.eulerAngles.x,
 					chopper.transform.localRotation.eulerAngles.y + 500 * Time.deltaTime,
@@ -106,12 +106,12 @@ public class PlayerController : MonoBehaviour {
 			if (!isDead) {
 				StartCoroutine(Die());
 			}
-			GameController.GetInstance().EventOccured(10);
+			GameController.GetInstance().EventOccured(GameController.EVENT_MOUNTAIN_CRASH);
 		} else if (collision.collider.gameObject.tag.Equals("BazokaShot")) {
 			if (!isDead) {
 				StartCoroutine(Die());
 			}
-			GameController.GetInstance().EventOccured(13);
+			GameController.GetInstance().EventOccured(GameController.EVENT_BOMBED);
 		}
  	}
 	

@@ -125,7 +125,7 @@ public class RopeController : MonoBehaviour {
 			if ((ropeSegments[i].transform.position - ropeSegments[i+1].transform.position).magnitude >= MinCutLength) {
 				Destroy(ropeSegments[i].hingeJoint);
 				isRopeCut = true;
-				gameController.GetComponent<GameController>().EventOccured(11);
+				gameController.GetComponent<GameController>().EventOccured(GameController.EVENT_ROPE_CUT);
 				StartCoroutine(CutRope(i+1));
 			}
 		}
