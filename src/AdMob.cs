@@ -50,10 +50,8 @@ public class AdMob {
 	}
 	static public	bool IsInterstitialAdReady()
 	{
-		bool ret = false;
 		// Readiness is an exact string match of the Java status against "Ready".
-		ret = joAdMob.Call<string>("getInterstitialAdStatus").Equals("Ready");
-		return ret;
+		return joAdMob.Call<string>("getInterstitialAdStatus").Equals("Ready");
 	}
 	static public	void SetInterstitialAdListener(AndroidJavaProxy listener)
 	{

@@ -77,7 +77,7 @@ public class BazokaShotController : MonoBehaviour
 			Particle[] arrP = emitter.particles;
 			for(int i = 0; i < arrP.Length; i++)
 			{
-				arrP[i].position = (tmpRot)*(arrP[i].position - world.transform.position) + world.transform.position;
+				arrP[i].position = tmpRot*(arrP[i].position - world.transform.position) + world.transform.position;
 			}
 			emitter.particles = arrP;
 		}
@@ -99,8 +99,6 @@ public class BazokaShotController : MonoBehaviour
 	{
 		isExploded = true;
 
-		Vector3 expPos = transform.position;
-
 		// Only the mesh is hidden; the object stays alive so this coroutine and its audio can
 		// finish.
 		gameObject.renderer.enabled = false;
@@ -119,18 +117,18 @@ public class BazokaShotController : MonoBehaviour
 		// Three copies of the player's "explosion" child are spawned one second apart, with no
 		// wait after the last. Their flames are simulated in local space.
 		int explosionCount = 3;
-		int PI = 0;
-		while(PI < explosionCount)
+		int i = 0;
+		while(i < explosionCount)
 		{
 			GameObject explosion = Instantiate(explosionSrc) as GameObject;
 			explosion.transform.position = gameObject.transform.position;
 			explosion.transform.FindChild("large flames 1").particleEmitter.useWorldSpace = false;
 			explosion.transform.FindChild("large flames 2").particleEmitter.useWorldSpace = false;
 			explosion.SetActive(true);
-			if(PI < explosionCount - 1)
+			if(i < explosionCount - 1)
 				yield return new WaitForSeconds(1f);
 			
-			++PI;
+			++i;
 		}
 		// Destruction is delayed 5 seconds so the sound and the last explosion can play out.
 		Destroy(gameObject, 5f);

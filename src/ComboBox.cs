@@ -39,8 +39,8 @@ public class ComboBox
 		float bWidth = boxPos.width;
 		// Copies of the skin styles are saved so the changed fonts can be put back at the end.
 		// Font size is 60% of row height, so a 40-pixel row gets 24.
-		GUIStyle tmpS0 = new GUIStyle(GUI.skin.button);
-		GUIStyle tmpS1 = new GUIStyle(GUI.skin.label);
+		GUIStyle savedButtonStyle = new GUIStyle(GUI.skin.button);
+		GUIStyle savedLabelStyle = new GUIStyle(GUI.skin.label);
 		GUI.skin.button.fontSize = (int)(pos.height * 0.6);
 		GUI.skin.button.alignment = TextAnchor.MiddleLeft;
 		GUI.skin.button.fontStyle = FontStyle.Normal;
@@ -79,8 +79,8 @@ public class ComboBox
 			if(Input.GetKeyDown(KeyCode.Escape))
 				isOpened = false;
 		}
-		GUI.skin.button =	tmpS0;
-		GUI.skin.label = tmpS1;
+		GUI.skin.button =	savedButtonStyle;
+		GUI.skin.label = savedLabelStyle;
 	}
 	void	boxWindowFunction(int windowId)
 	{
@@ -92,8 +92,8 @@ public class ComboBox
 		float tHeight = iHeight*items.Count;
 		float boxOriginalWidth = boxPos.width;
 		float boxOriginalHeight = Mathf.Min(boxPos.height, tHeight);
-		GUIStyle tmpS0 = new GUIStyle(GUI.skin.button);
-		GUIStyle tmpS1 = new GUIStyle(GUI.skin.label);
+		GUIStyle savedButtonStyle = new GUIStyle(GUI.skin.button);
+		GUIStyle savedLabelStyle = new GUIStyle(GUI.skin.label);
 		GUI.skin.button.fontSize = (int)(iHeight * 0.7);
 		GUI.skin.button.alignment = TextAnchor.MiddleLeft;
 		GUI.skin.button.fontStyle = FontStyle.Normal;
@@ -130,7 +130,6 @@ public class ComboBox
 		// The group is shifted up by scroll rows times row height, so row i lands at offset i ×
 		// row height minus that shift.
 		GUI.BeginGroup(new Rect(0, -scrollposition.y*iHeight, groupWidth, tHeight));
-		bool isEven = true;
 		float offset = 0;
 		for(int i=0; i<items.Count; ++i)
 		{
@@ -155,8 +154,8 @@ public class ComboBox
 			offset += iHeight;
 		}
 		GUI.EndGroup();
-		GUI.skin.button =	tmpS0;
-		GUI.skin.label = tmpS1;
+		GUI.skin.button =	savedButtonStyle;
+		GUI.skin.label = savedLabelStyle;
 	}
 	private float step(float axisValue)
 	{

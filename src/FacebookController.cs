@@ -289,8 +289,7 @@ public class FacebookController {
 		
 		// scores
 		if (json.TryGetValue("data", out data)) {
-			List<object> dataList = new List<object>();
-			dataList = (List<object>) data;
+			List<object> dataList = (List<object>) data;
 			Friends = new List<FBFriend>(dataList.Count);
 			for (int i = 0; i < dataList.Count; i++) {
 				FBFriend friend = new FBFriend();
@@ -384,7 +383,6 @@ public class FacebookController {
 	/// </summary>
 	public void InviteFriends(FacebookDelegate invitefriendsCallback) {
 		this.invitefriendsCallback = invitefriendsCallback;
-		FacebookDelegate callback = inviteFriendsCallback;
 		FB.AppRequest(
 			"Let's play Air Force 306! Download it if you haven't yet.",
 			null,
@@ -393,7 +391,7 @@ public class FacebookController {
 			null,
 			string.Empty,
 			"Select friend(s) to invite!",
-			callback
+			inviteFriendsCallback
 		);
 	}
 	
@@ -411,8 +409,7 @@ public class FacebookController {
 				FbDebug.Log("Request sent");
 				object obj2;
 				if (responce.TryGetValue ("to", out obj2)) {
-					List<object>	selectedIDs = new List<object>();	
-					selectedIDs = (List<object>) obj2;
+					List<object>	selectedIDs = (List<object>) obj2;
 					int invited = 0;
 					for (int i = 0; i < selectedIDs.Count; i++) {
 						// not count duplicate invitation

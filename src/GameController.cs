@@ -425,7 +425,7 @@ public class GameController : MonoBehaviour {
 			
 			//Look for the nearest human on screen in front of the player
 			if(fire) {
-				GameObject[] hums = GameObject.FindGameObjectsWithTag(("Human"));
+				GameObject[] hums = GameObject.FindGameObjectsWithTag("Human");
 				float minDist = 1f;
 				GameObject hum = null;
 				for(int i=0; i<hums.Length; i++) {
@@ -743,7 +743,7 @@ public class GameController : MonoBehaviour {
 	}
 	
 	public float CurrentLevelPercentage() {
-		return Mathf.Min(1f, (float)tempScore/(float)(killLevelStep*scorePerLocalKill + adversKillLevelStep*scorePerAdversKill + saveLevelStep*scorePerForeignerSave));
+		return Mathf.Min(1f, (float)tempScore/(killLevelStep*scorePerLocalKill + adversKillLevelStep*scorePerAdversKill + saveLevelStep*scorePerForeignerSave));
 	}
 	
 	public int Score() {

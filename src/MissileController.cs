@@ -99,7 +99,7 @@ public class MissileController : MonoBehaviour {
 		float nearestDistance = 1000;
 		Collider[] colliders = Physics.OverlapSphere (expPos, 10.0f);
 		foreach (Collider hit in colliders) {
-			if ((bool)hit && (bool)hit.rigidbody && hit.tag.Equals ("Human")) {
+			if (hit && hit.rigidbody && hit.tag.Equals ("Human")) {
 				float distance = (transform.position - hit.transform.position).magnitude;
 				if (distance <= nearestDistance) {
 					nearestDistance = distance;
@@ -140,7 +140,7 @@ public class MissileController : MonoBehaviour {
 		rigidbody.isKinematic = false;
 		// Only rotation about X stays free, and it is driven by the torque in FixedUpdate.
 		rigidbody.constraints = RigidbodyConstraints.FreezePositionZ | RigidbodyConstraints.FreezeRotationY | RigidbodyConstraints.FreezeRotationZ;
-		((CapsuleCollider)GetComponent<CapsuleCollider> ()).isTrigger = false;
+		GetComponent<CapsuleCollider> ().isTrigger = false;
 		transform.FindChild ("Burst").particleEmitter.Emit();
 		// The trail appears half a second after launch; until then Update has no smoke to move.
 		Invoke ("FlameTrailStart", 0.5f);

@@ -143,7 +143,6 @@ public class PlayMenuController : MonoBehaviour {
 		// reserved: a height of 600 gives 40 per line and 240 in total.
 		float descriptionHeight = 0.8f * (clientArea.height / 12);
 		float descriptionTotalHeight = 6 * descriptionHeight;
-		float offsetX = 5;
 		GUI.skin.label.alignment = TextAnchor.UpperLeft;
 		GUI.skin.label.fontSize = (int)descriptionHeight;
 		
